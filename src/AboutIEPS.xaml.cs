@@ -40,6 +40,7 @@ namespace IEProxySwitch
               lbVersion.Text = "Version - " + Ieps_version;
               lbCopyright.Text = copyrightName;
               tbDescription.Text = description;
+              lbcompany.Text = companyName;
 
         }
 

@@ -16,7 +16,7 @@ using System.IO;
 using IEProxySwitch.settings;
 
 using System.Windows.Forms;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 
 
 namespace IEProxySwitch

@@ -11,13 +11,13 @@ namespace IEProxySwitch
 
         /// <summary>
         /// Builds IDs like five letters, a number, four letters, a number, e.g.
-        /// "qwxzt-48211-abcd-1032". Both generators are time-seeded, so calls within the same clock
-        /// tick can return the same ID.
+        /// "qwxzt-48211-abcd-1032". The generators are made once and kept across calls, so calls
+        /// within the same clock tick still return different IDs.
         /// </summary>
         public static string getNEWpid()
         {
-            random1 = new Random();
-            random2 = new Random();
+            if (random1 == null) random1 = new Random();
+            if (random2 == null) random2 = new Random();
 
             // Next(1000, 99999) gives 1000 to 99998, four or five digits.
             int i1 = random2.Next(1000, 99999);

@@ -64,8 +64,8 @@ namespace IEProxySwitch
 
 
       /// <summary>
-      /// Returns the loaded document, or recreates the file when it cannot be parsed. In that case
-      /// the returned document is still empty, so callers find no Proxies root.
+      /// Returns the loaded document; a file that cannot be parsed is recreated with the demo entry
+      /// and the fresh file is returned.
       /// </summary>
       private XmlDocument getXMLfromFile() {
 
@@ -86,6 +86,7 @@ namespace IEProxySwitch
               try
               {
                   createNewFile();
+                  xmldoc.Load(AppDomain.CurrentDomain.BaseDirectory + xmlfilename);
               }
               catch {
                   return null;
@@ -269,8 +270,8 @@ namespace IEProxySwitch
           try
           {
               
-              // If this fails, the file is reset and the untouched empty document is then saved
-              // over it.
+              // A file that cannot be parsed is reset by getXMLfromFile, and the proxy is added to
+              // the fresh list.
               xmldoc = getXMLfromFile();
               XmlElement root = (XmlElement)xmldoc.SelectSingleNode("Proxies");
               XmlElement Proxy = xmldoc.CreateElement("Proxy");
