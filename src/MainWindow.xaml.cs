@@ -630,6 +630,7 @@ namespace IEProxySwitch
         private void dispatcherTimer_Tick2(object sender, EventArgs e)
         {
             Uri src;
+            System.Drawing.Icon oldIcon = notifyIcon.Icon;
 
             if (tickActive)
             {
@@ -643,6 +644,9 @@ namespace IEProxySwitch
                 SetImage(src);
                 notifyIcon.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "Images//globeb.ico");
             }
+
+            // The tray shows the new icon now, so the old one's handle is freed.
+            if (oldIcon != null) oldIcon.Dispose();
 
             tickActive = !tickActive;
         }
@@ -755,7 +759,7 @@ namespace IEProxySwitch
         private void btnSaveCorrentProxy_Click(object sender, RoutedEventArgs e)
         {
             tbProxyURL.Text = currentProxyURL;
-            tbProxyName.Text = currentProxyURL;
+            tbProxyName.Text = currentProxyName;
             gbHeaderText.Content = "Save Current Proxy";
             gbEditArea.Visibility = Visibility.Visible;
         }

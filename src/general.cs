@@ -95,44 +95,44 @@ namespace IEProxySwitch
                 return null;
             }
 
-            try
-            {
-                request = (HttpWebRequest)WebRequest.Create(uri);
-            }
-            catch (System.Net.WebException)
-            {
-                return null;
-                
-            }
-
-            request.Timeout = timeoutSec * 1000;
-            request.MaximumAutomaticRedirections = 10;
-            request.ReadWriteTimeout = timeoutSec * 1000;
-
-            request.UserAgent = @"Mozilla/4.0 (compatible; MSIE 7.0b; Windows NT 5.1; .NET CLR 1.1.4322; .NET CLR 2.0.40607; IEPS " + getAPPVersion().ToString() + ")";
-            String appver = getAPPVersion().ToString();
-            request.Headers.Add("IEPSVERSION", getAPPVersion().ToString());
-
-            request.KeepAlive = false;
-
             HttpWebResponse response = null;
             
             bool xKey = false;
             for (int i = 0; i < numberOfTry; i++)
             {
+                // A new request for each try, as a request that failed can't be sent again.
+                try
+                {
+                    request = (HttpWebRequest)WebRequest.Create(uri);
+                }
+                catch (System.Net.WebException)
+                {
+                    return null;
+                
+                }
+
+                request.Timeout = timeoutSec * 1000;
+                request.MaximumAutomaticRedirections = 10;
+                request.ReadWriteTimeout = timeoutSec * 1000;
+
+                request.UserAgent = @"Mozilla/4.0 (compatible; MSIE 7.0b; Windows NT 5.1; .NET CLR 1.1.4322; .NET CLR 2.0.40607; IEPS " + getAPPVersion().ToString() + ")";
+                String appver = getAPPVersion().ToString();
+                request.Headers.Add("IEPSVERSION", getAPPVersion().ToString());
+
+                request.KeepAlive = false;
 
                 try
                 {
-                    // The same request object is reused on each retry.
                     response = (HttpWebResponse)request.GetResponse();
                     xKey = true;
                     break;
                 }
-                catch (WebException)
+                catch (WebException e)
                 {
                     try
                     {
-                        response.Close();
+                        // An error status comes with a response of its own.
+                        e.Response.Close();
                     }
                     catch { 
                     }
@@ -170,6 +170,12 @@ namespace IEProxySwitch
             }
             catch
             {
+                try
+                {
+                    response.Close();
+                }
+                catch {
+                }
                 return null;
             }
             
@@ -195,9 +201,10 @@ namespace IEProxySwitch
             try
             {
 
-                System.Net.WebClient webClient = new System.Net.WebClient();
-
-                webClient.DownloadFile(url, tempFileName);
+                using (System.Net.WebClient webClient = new System.Net.WebClient())
+                {
+                    webClient.DownloadFile(url, tempFileName);
+                }
 
             }
             catch
