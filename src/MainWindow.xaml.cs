@@ -47,7 +47,7 @@ namespace IEProxySwitch
         System.Windows.Forms.NotifyIcon notifyIcon = new System.Windows.Forms.NotifyIcon();
 
         System.Windows.Forms.ContextMenuStrip taskbarContMenu = new System.Windows.Forms.ContextMenuStrip();
-        ToolStripMenuItem mi2 = new ToolStripMenuItem("Deactivate Proxy");
+        ToolStripMenuItem miDeactivateProxy = new ToolStripMenuItem("Deactivate Proxy");
 
         private string loginwebpageURL = "http://vendor.example/ie-proxy-switch/app/login01.php";
         private string getFreeProxyURL = "http://proxytools.example/real-time-alive-proxy-list/";
@@ -119,10 +119,10 @@ namespace IEProxySwitch
 
 
             activatedProxyImages.Interval = new TimeSpan(0, 0, 0,0,500);
-            activatedProxyImages.Tick += new EventHandler(dispatcherTimer_Tick2);
+            activatedProxyImages.Tick += new EventHandler(activatedProxyImages_Tick);
 
             proxyCheckTimer.Interval = new TimeSpan(0, 0, 0,0,1000);
-            proxyCheckTimer.Tick += new EventHandler(dispatcherTimer_Tick);
+            proxyCheckTimer.Tick += new EventHandler(proxyCheckTimer_Tick);
             proxyCheckTimer.Start();
 
 
@@ -251,17 +251,17 @@ namespace IEProxySwitch
             notifyIcon.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "Images//globea.ico");
             notifyIcon.Visible = true;
 
-            ToolStripMenuItem mi1 = new ToolStripMenuItem("Exit");
-            ToolStripMenuItem mi3 = new ToolStripMenuItem("Open");
+            ToolStripMenuItem miExit = new ToolStripMenuItem("Exit");
+            ToolStripMenuItem miOpen = new ToolStripMenuItem("Open");
 
-            mi3.Click += new EventHandler(mi3_Click);
-            mi2.Click += new EventHandler(mi2_Click);
-            mi1.Click += new EventHandler(mi1_Click);
+            miOpen.Click += new EventHandler(miOpen_Click);
+            miDeactivateProxy.Click += new EventHandler(miDeactivateProxy_Click);
+            miExit.Click += new EventHandler(miExit_Click);
 
-            taskbarContMenu.Items.Add(mi3);
-            taskbarContMenu.Items.Add(mi2);
+            taskbarContMenu.Items.Add(miOpen);
+            taskbarContMenu.Items.Add(miDeactivateProxy);
             taskbarContMenu.Items.Add("-");
-            taskbarContMenu.Items.Add(mi1);
+            taskbarContMenu.Items.Add(miExit);
 
             notifyIcon.DoubleClick += new EventHandler(notifyIcon_DoubleClick);
             taskbarContMenu.Opening += new CancelEventHandler(taskbarContMenu_Opening);
@@ -273,24 +273,24 @@ namespace IEProxySwitch
         {
             if (currentProxyState == 1)
             {
-                mi2.Enabled = true;
+                miDeactivateProxy.Enabled = true;
             }
-            else mi2.Enabled = false;
+            else miDeactivateProxy.Enabled = false;
         }
 
-        private void mi3_Click(object Sender, EventArgs e)
+        private void miOpen_Click(object Sender, EventArgs e)
         {
             this.Topmost = false;
             this.WindowState = WindowState.Normal;
             this.Activate();
         }
 
-        private void mi2_Click(object Sender, EventArgs e)
+        private void miDeactivateProxy_Click(object Sender, EventArgs e)
         {
             deactivateProxy(false);
         }
 
-        private void mi1_Click(object Sender, EventArgs e)
+        private void miExit_Click(object Sender, EventArgs e)
         {
             this.Close();
         }
@@ -595,7 +595,7 @@ namespace IEProxySwitch
             }
         }
 
-        private void dispatcherTimer_Tick(object sender, EventArgs e)
+        private void proxyCheckTimer_Tick(object sender, EventArgs e)
         {
             int status = Proxies.GetProxyStatus();
             string name = Proxies.GetProxyName();
@@ -627,7 +627,7 @@ namespace IEProxySwitch
             }
         }
 
-        private void dispatcherTimer_Tick2(object sender, EventArgs e)
+        private void activatedProxyImages_Tick(object sender, EventArgs e)
         {
             Uri src;
             System.Drawing.Icon oldIcon = notifyIcon.Icon;
@@ -805,7 +805,7 @@ namespace IEProxySwitch
 
                 settingsCheckUpdates = checkUpdates;
                 settingsIsShowNotificationsTaskBar = showTaskBarNotifications;
-                settingsNotificationTimeSec = setNotificationTimeOutCombox(notificationTimeout);
+                settingsNotificationTimeSec = limitNotificationTimeOut(notificationTimeout);
             }
             catch
             {
@@ -818,7 +818,7 @@ namespace IEProxySwitch
             }
         }
 
-        private int setNotificationTimeOutCombox(int time)
+        private int limitNotificationTimeOut(int time)
         {
             if (time <= 1)
             {
