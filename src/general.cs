@@ -5,8 +5,8 @@ namespace IEProxySwitch
 {
     class general
     {
-        private static Random random1 = null;
-        private static Random random2 = null;
+        private static Random lettersRandom = null;
+        private static Random digitsRandom = null;
 
 
         /// <summary>
@@ -16,14 +16,14 @@ namespace IEProxySwitch
         /// </summary>
         public static string getNEWpid()
         {
-            if (random1 == null) random1 = new Random();
-            if (random2 == null) random2 = new Random();
+            if (lettersRandom == null) lettersRandom = new Random();
+            if (digitsRandom == null) digitsRandom = new Random();
 
             // Next(1000, 99999) gives 1000 to 99998, four or five digits.
-            int i1 = random2.Next(1000, 99999);
+            int i1 = digitsRandom.Next(1000, 99999);
             String randomString = RandomString(5, true);
 
-            int i2 = random2.Next(1000, 99999);
+            int i2 = digitsRandom.Next(1000, 99999);
             String randomString2 = RandomString(4, true);
             return randomString + "-" + i1 + "-" + randomString2 + "-" + i2;
         }
@@ -32,20 +32,20 @@ namespace IEProxySwitch
         {
             // Mixes i into the seed so a loop of quick calls still gets distinct sequences; the
             // two generators use different multipliers so letters and digits differ.
-            random1 = new Random(i*22 + DateTime.Now.Millisecond+ (int)DateTime.Now.Ticks + DateTime.Now.Minute);
-            random2 = new Random(i * 23 + DateTime.Now.Millisecond +(int)DateTime.Now.Ticks + DateTime.Now.Minute);
+            lettersRandom = new Random(i*22 + DateTime.Now.Millisecond+ (int)DateTime.Now.Ticks + DateTime.Now.Minute);
+            digitsRandom = new Random(i * 23 + DateTime.Now.Millisecond +(int)DateTime.Now.Ticks + DateTime.Now.Minute);
 
-            int i1 = random2.Next(1000, 99999);
+            int i1 = digitsRandom.Next(1000, 99999);
             String randomString = RandomString(5, true);
 
-            int i2 = random2.Next(1000, 99999);
+            int i2 = digitsRandom.Next(1000, 99999);
             String randomString2 = RandomString(4, true);
             return randomString + "-" + i1 + "-" + randomString2 + "-" + i2;
         }
 
         /// <summary>
-        /// Reads random1, so one of the getNEWpid overloads must have set it first. Values 65 to 90
-        /// are the letters A to Z.
+        /// Reads lettersRandom, so one of the getNEWpid overloads must have set it first. Values 65
+        /// to 90 are the letters A to Z.
         /// </summary>
         static string RandomString(int size, bool lowerCase)
         {
@@ -54,7 +54,7 @@ namespace IEProxySwitch
             char ch;
             for (int i = 0; i < size; i++)
             {
-                ch = Convert.ToChar(Convert.ToInt32(Math.Floor(26 * random1.NextDouble() + 65)));
+                ch = Convert.ToChar(Convert.ToInt32(Math.Floor(26 * lettersRandom.NextDouble() + 65)));
                 builder.Append(ch);
             }
             if (lowerCase)
@@ -97,7 +97,7 @@ namespace IEProxySwitch
 
             HttpWebResponse response = null;
             
-            bool xKey = false;
+            bool gotResponse = false;
             for (int i = 0; i < numberOfTry; i++)
             {
                 // A new request for each try, as a request that failed can't be sent again.
@@ -116,7 +116,6 @@ namespace IEProxySwitch
                 request.ReadWriteTimeout = timeoutSec * 1000;
 
                 request.UserAgent = @"Mozilla/4.0 (compatible; MSIE 7.0b; Windows NT 5.1; .NET CLR 1.1.4322; .NET CLR 2.0.40607; IEPS " + getAPPVersion().ToString() + ")";
-                String appver = getAPPVersion().ToString();
                 request.Headers.Add("IEPSVERSION", getAPPVersion().ToString());
 
                 request.KeepAlive = false;
@@ -124,7 +123,7 @@ namespace IEProxySwitch
                 try
                 {
                     response = (HttpWebResponse)request.GetResponse();
-                    xKey = true;
+                    gotResponse = true;
                     break;
                 }
                 catch (WebException e)
@@ -142,7 +141,7 @@ namespace IEProxySwitch
             }
 
 
-            if (!xKey) return null;
+            if (!gotResponse) return null;
 
             String html = "";
             try
@@ -150,18 +149,16 @@ namespace IEProxySwitch
                 
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 byte[] buf = new byte[8192];
-                System.IO.Stream resStream1 = response.GetResponseStream();
-                string tempString = null;
+                System.IO.Stream resStream = response.GetResponseStream();
                 int count = 0;
                 do
                 {
-                    count = resStream1.Read(buf, 0, buf.Length);
+                    count = resStream.Read(buf, 0, buf.Length);
                     if (count != 0)
                     {
                         // Bytes are decoded as ASCII, so non-ASCII characters turn into question
                         // marks.
-                        tempString = System.Text.Encoding.ASCII.GetString(buf, 0, count);
-                        sb.Append(tempString);
+                        sb.Append(System.Text.Encoding.ASCII.GetString(buf, 0, count));
                     }
                 }
                 while (count > 0);
@@ -219,8 +216,8 @@ namespace IEProxySwitch
 
         ~general()
         {
-            random1 = null;
-            random2 = null;
+            lettersRandom = null;
+            digitsRandom = null;
         }
     }
 }
