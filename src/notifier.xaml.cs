@@ -91,7 +91,7 @@ namespace IEProxySwitch
             Visibility = Visibility.Visible;
         }
 
-        void DoStuffOnUIThread()
+        void hideOnUIThread()
         {
                 Visibility = Visibility.Hidden;
             }
@@ -102,7 +102,7 @@ namespace IEProxySwitch
         /// </summary>
         public void close() 
         {
-            Dispatcher.Invoke(new Action(DoStuffOnUIThread));
+            Dispatcher.Invoke(new Action(hideOnUIThread));
                 timer.Stop();
                 
             
@@ -127,16 +127,16 @@ namespace IEProxySwitch
             {
                 Storyboard storyboard = new Storyboard();
 
-                var animosity = new DoubleAnimation();
-                animosity.From = 0;
-                animosity.To = 1;
-                animosity.Duration = new Duration(TimeSpan.FromMilliseconds(1000));
+                var animation = new DoubleAnimation();
+                animation.From = 0;
+                animation.To = 1;
+                animation.Duration = new Duration(TimeSpan.FromMilliseconds(1000));
 
-                storyboard.Children.Add(animosity);
+                storyboard.Children.Add(animation);
 
 
-                Storyboard.SetTargetProperty(animosity, new PropertyPath(UIElement.OpacityProperty));
-                Storyboard.SetTarget(animosity, this);
+                Storyboard.SetTargetProperty(animation, new PropertyPath(UIElement.OpacityProperty));
+                Storyboard.SetTarget(animation, this);
 
                 storyboard.Completed += sb_Completed;
 

@@ -276,18 +276,18 @@ namespace IEProxySwitch
               XmlElement root = (XmlElement)xmldoc.SelectSingleNode("Proxies");
               XmlElement Proxy = xmldoc.CreateElement("Proxy");
            XmlElement id = xmldoc.CreateElement("ID");
-              XmlElement name2 = xmldoc.CreateElement("Name");
-              XmlElement url2 = xmldoc.CreateElement("URL");
+              XmlElement nameElement = xmldoc.CreateElement("Name");
+              XmlElement urlElement = xmldoc.CreateElement("URL");
 
               
 
 
               id.InnerText = p.id;
-              name2.InnerText = p.name;
-              url2.InnerText = p.url;
+              nameElement.InnerText = p.name;
+              urlElement.InnerText = p.url;
               Proxy.AppendChild(id);
-              Proxy.AppendChild(name2);
-              Proxy.AppendChild(url2);
+              Proxy.AppendChild(nameElement);
+              Proxy.AppendChild(urlElement);
 
               root.AppendChild(Proxy);
 
